@@ -67,4 +67,15 @@ public class OperPdfTests
         Assert.Equal(-1, Program.Main(new[] { input, output, "high", "secret" }));
     }
 
+    [Fact]
+    public void PdfwaterStampsEveryPageAndFailsOnAMissingFile()
+    {
+        var output = Path.Combine(dir, "out.pdf");
+        var operPdf = new OperPdf();
+
+        Assert.Equal(0, operPdf.pdfwater(MakePdf(2), output, null, "WATERMARK"));
+        var reader = new PdfReader(output);
+        Assert.True(Stamped(reader, 1) && Stamped(reader, 2));
+        Assert.Equal(-1, operPdf.pdfwater("none.pdf", output, null, "WATERMARK"));
+    }
 }
