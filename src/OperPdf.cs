@@ -123,7 +123,7 @@ namespace PubOperate
                     }
                     catch
                     {
-                        continue;
+                        return -1;
                     }
 
                     PubMethod.pubMethod.memoryDispose(this);
