@@ -39,12 +39,12 @@ namespace PubOperate
             try
             {
                 PdfFileStamp pdfFileStamp = new PdfFileStamp(doc);
-                Aspose.Pdf.Facades.Stamp stparrs = new Aspose.Pdf.Facades.Stamp();
-                stparrs.BindLogo(new FormattedText(waterTxt, System.Drawing.Color.Blue, System.Drawing.Color.Transparent, Aspose.Pdf.Facades.FontStyle.Helvetica, Aspose.Pdf.Facades.EncodingType.Macroman, true, 30));
-                stparrs.IsBackground = false;
-                stparrs.Opacity = 0.5F;
-                stparrs.Rotation = 45;
-                pdfFileStamp.AddStamp(stparrs);
+                Aspose.Pdf.Facades.Stamp stamp = new Aspose.Pdf.Facades.Stamp();
+                stamp.BindLogo(new FormattedText(waterTxt, System.Drawing.Color.Blue, System.Drawing.Color.Transparent, Aspose.Pdf.Facades.FontStyle.Helvetica, Aspose.Pdf.Facades.EncodingType.Macroman, true, 30));
+                stamp.IsBackground = false;
+                stamp.Opacity = 0.5F;
+                stamp.Rotation = 45;
+                pdfFileStamp.AddStamp(stamp);
                 pdfFileStamp.Save(outFile);
                 pdfFileStamp.Close();
             }
