@@ -91,10 +91,10 @@ namespace PubOperate
 
                 Document pdfDoc = new Document();
                 var pCnt = doc.Pages.Count;
-                List<int> l = new List<int>();
+                List<int> pageNumbers = new List<int>();
                 for (int i = 1; i <= pCnt; i++)
                 {
-                    l.Add(i);
+                    pageNumbers.Add(i);
                 }
 
                 TextStamp textStamp = null;
@@ -109,11 +109,11 @@ namespace PubOperate
                     textStamp.VerticalAlignment = Aspose.Pdf.VerticalAlignment.Center;
                 }
 
-                for (var i = 0; i < l.Count; i++)
+                for (var i = 0; i < pageNumbers.Count; i++)
                 {
                     try
                     {
-                        var pageInx = l[i];
+                        var pageInx = pageNumbers[i];
                         if (textStamp != null && i < waterPageNum)
                         {
                             doc.Pages[pageInx].AddStamp(textStamp);
