@@ -129,8 +129,6 @@ namespace PubOperate
                     PubMethod.pubMethod.memoryDispose(this);
                 }
 
-                var val = int.Parse(Quality);
-
                 Document.OptimizationOptions ops = new Document.OptimizationOptions();
                 ops.LinkDuplcateStreams = true;
                 ops.RemoveUnusedObjects = true;
@@ -138,7 +136,7 @@ namespace PubOperate
                 ops.AllowReusePageContent = true;
                 ops.UnembedFonts = false;
                 ops.CompressImages = true;
-                ops.ImageQuality = val;
+                ops.ImageQuality = int.Parse(Quality);
 
                 pdfDoc.OptimizeResources(ops);
                 pdfDoc.Save(outFile);
