@@ -5,7 +5,6 @@ using System.IO;
 using Aspose.Pdf;
 using Aspose.Pdf.Facades;
 using PubMethod;
-using PubOperate;
 
 namespace PubOperate
 {
